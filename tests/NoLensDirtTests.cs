@@ -47,11 +47,14 @@ namespace Tests
         {
             using Host host = new Host();
             PostProcessingBehaviour behaviour = MakeCamera(host);
+            host.Load<MerchantWhereabouts.Mod>();
             host.Unload(host.Load<NoLensDirt.Plugin>());
 
             SceneManager.LoadScene("main");
 
             Assert.Equal(3f, behaviour.profile.bloom.m_Settings.lensDirt.intensity);
+            // Another plug-in's patches stay in place.
+            Assert.Contains("ralnodex.MerchantWhereabouts", HarmonyLib.Harmony.GetPatchInfo(HarmonyLib.AccessTools.Method(typeof(RuneStone), nameof(RuneStone.GetHoverText))).Owners);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace NoLensDirt
         {
             // Unsubscribing stops scene loads from reaching a destroyed plugin.
             SceneManager.sceneLoaded -= OnSceneLoaded;
-            if (_Harmony != null) _Harmony.UnpatchAll();
+            if (_Harmony != null) _Harmony.UnpatchSelf();
         }
     }
 }

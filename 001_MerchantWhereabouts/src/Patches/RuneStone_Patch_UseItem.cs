@@ -1,5 +1,4 @@
 using System;
-using Config;
 using HarmonyLib;
 using UnityEngine;
 using static MerchantWhereabouts.Mod;
