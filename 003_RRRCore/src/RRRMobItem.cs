@@ -38,6 +38,37 @@ namespace RRRCore
             // Damage is set through RetuneDamage with two zero arguments.
             Util.RetuneDamage(ref shared.m_damages, damage, 0, 0);
 
+            SetupSpell(shared, projectileName);
+
+            return prefab;
+        }
+
+        public static GameObject GetNpcUnarmed(float damage)
+        {
+            // The damage is part of the name, so each damage value gets its own clone; for example
+            // 12.5 gives "RRR_NPC_Unarmed_D12.5".
+            string newName = MakeName("RRR_NPC", "Unarmed", string.Format("D{0}", damage));
+            bool isRepeat = false;
+            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ((Humanoid)ZNetScene.instance.GetPrefab("Player").GetComponent<Player>()).m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
+            if (isRepeat)
+            {
+                return prefab;
+            }
+
+            ItemDrop.ItemData.SharedData shared = prefab.GetComponent<ItemDrop>().m_itemData.m_shared;
+
+            // The shared item name is set to the clone name.
+            shared.m_name = newName;
+            Util.RetuneDamage(ref shared.m_damages, damage, 0, 0);
+
+            return prefab;
+        }
+
+        /// <summary>
+        /// Shared with RRRMobWeaponFactory, so every projectile weapon is set up the same way.
+        /// </summary>
+        internal static void SetupSpell(ItemDrop.ItemData.SharedData shared, string projectileName)
+        {
             // Passing a projectile name turns the weapon into a ranged spell with fixed AI range,
             // aim angle and projectile speeds.
             if (Util.NonEmpty(projectileName))
@@ -67,29 +98,6 @@ namespace RRRCore
                 // A name that is not in ZNetScene leaves the attack with no projectile.
                 shared.m_attack.m_attackProjectile = ZNetScene.instance.GetPrefab(projectileName);
             }
-
-            return prefab;
-        }
-
-        public static GameObject GetNpcUnarmed(float damage)
-        {
-            // The damage is part of the name, so each damage value gets its own clone; for example
-            // 12.5 gives "RRR_NPC_Unarmed_D12.5".
-            string newName = MakeName("RRR_NPC", "Unarmed", string.Format("D{0}", damage));
-            bool isRepeat = false;
-            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ((Humanoid)ZNetScene.instance.GetPrefab("Player").GetComponent<Player>()).m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
-            if (isRepeat)
-            {
-                return prefab;
-            }
-
-            ItemDrop.ItemData.SharedData shared = prefab.GetComponent<ItemDrop>().m_itemData.m_shared;
-
-            // The shared item name is set to the clone name.
-            shared.m_name = newName;
-            Util.RetuneDamage(ref shared.m_damages, damage, 0, 0);
-
-            return prefab;
         }
     }
 }

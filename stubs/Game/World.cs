@@ -1,5 +1,7 @@
-// Stand-in for the game's world: its locations and its registry of network prefabs.
+// Stand-in for the game's world: its locations, its registries of network prefabs and items,
+// and the network's server state and packages.
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -82,6 +84,117 @@ public class ZNetScene : MonoBehaviour
     {
         m_namedPrefabs.TryGetValue(name.GetStableHashCode(), out GameObject prefab);
         return prefab;
+    }
+}
+
+public class ObjectDB : MonoBehaviour
+{
+    public static ObjectDB instance;
+
+    public List<GameObject> m_items = new List<GameObject>();
+    public Dictionary<int, GameObject> m_itemByHash = new Dictionary<int, GameObject>();
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void Awake()
+    {
+        instance = this;
+        UpdateItemHashes();
+    }
+
+    /// <summary>
+    /// Takes the other database's items, as the game does for the menu's copy.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CopyOtherDB(ObjectDB other)
+    {
+        m_items = new List<GameObject>(other.m_items);
+        UpdateItemHashes();
+    }
+
+    public void UpdateItemHashes()
+    {
+        m_itemByHash.Clear();
+        foreach (GameObject item in m_items)
+        {
+            m_itemByHash[item.name.GetStableHashCode()] = item;
+        }
+    }
+
+    public GameObject GetItemPrefab(string name)
+    {
+        m_itemByHash.TryGetValue(name.GetStableHashCode(), out GameObject item);
+        return item;
+    }
+}
+
+public class ZNet : MonoBehaviour
+{
+    public static ZNet instance;
+
+    public bool m_isServer = true;
+    public bool m_isDedicated;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    public bool IsServer()
+    {
+        return m_isServer;
+    }
+
+    public bool IsDedicated()
+    {
+        return m_isDedicated;
+    }
+}
+
+/// <summary>
+/// A network package: ints and strings written to and read back from a byte buffer.
+/// </summary>
+public class ZPackage
+{
+    private readonly MemoryStream m_stream;
+    private readonly BinaryWriter m_writer;
+    private readonly BinaryReader m_reader;
+
+    public ZPackage() : this(new byte[0])
+    {
+    }
+
+    public ZPackage(byte[] data)
+    {
+        m_stream = new MemoryStream();
+        m_stream.Write(data, 0, data.Length);
+        m_stream.Position = 0;
+        m_writer = new BinaryWriter(m_stream);
+        m_reader = new BinaryReader(m_stream);
+    }
+
+    public void Write(int data)
+    {
+        m_writer.Write(data);
+    }
+
+    public void Write(string data)
+    {
+        m_writer.Write(data);
+    }
+
+    public int ReadInt()
+    {
+        return m_reader.ReadInt32();
+    }
+
+    public string ReadString()
+    {
+        return m_reader.ReadString();
+    }
+
+    public byte[] GetArray()
+    {
+        return m_stream.ToArray();
     }
 }
 
