@@ -24,9 +24,9 @@ game.SetActive(false);
 game.AddComponent<MessageHud>();
 game.AddComponent<Tutorial>();
 game.AddComponent<Console>();
+game.AddComponent<ZNet>();
 ZNetScene zns = game.AddComponent<ZNetScene>();
 ObjectDB odb = game.AddComponent<ObjectDB>();
-game.AddComponent<ZNet>();
 ZoneSystem zones = game.AddComponent<ZoneSystem>();
 (string name, float x, float z)[] locations = { ("Vendor_BlackForest", 700f, 500f), ("Vendor_BlackForest", -2500f, 3000f), ("Bonemass", -1500f, -2000f), ("GoblinKing", 4000f, -300f) };
 for (int i = 0; i < locations.Length; i++)

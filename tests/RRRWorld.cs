@@ -31,9 +31,9 @@ namespace Tests
             System.Console.SetOut(Log);
             m_assets = Host.Make("_Prefabs", false);
             m_main = Host.Make("_GameMain", false);
+            Net = m_main.AddComponent<ZNet>();
             Zns = m_main.AddComponent<ZNetScene>();
             Odb = m_main.AddComponent<ObjectDB>();
-            Net = m_main.AddComponent<ZNet>();
 
             Item("PlayerUnarmed", "punch").m_damages.m_blunt = 5f;
             Item("SwordIron", "swing_longsword").m_damages.m_slash = 40f;
@@ -115,6 +115,8 @@ namespace Tests
         public void Dispose()
         {
             m_undo.ForEach(undo => undo());
+            // Takes up JSON that no late load consumed, so the next test starts without it.
+            RRRCustomMobs.LoadLocal();
             new Harmony("com.britera.rrrcore").UnpatchSelf();
             Host.Dispose();
             System.Console.SetOut(m_out);

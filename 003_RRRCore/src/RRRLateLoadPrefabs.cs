@@ -71,6 +71,9 @@ namespace RRRCore
             {
                 ObjectDB.instance.UpdateItemHashes();
             }
+
+            // Last, so the exports see everything built here registered.
+            RRRCustomMobs.DoExports();
         }
 
         /// <summary>

@@ -21,18 +21,25 @@ namespace ModConfigEnforcer
     [BepInPlugin("pfhoenix.modconfigenforcer", "ModConfigEnforcer", "4.0.0")]
     public class Plugin : BaseUnityPlugin
     {
+        /// <summary>
+        /// Unloading the plug-in drops what was registered with it.
+        /// </summary>
+        private void OnDestroy()
+        {
+            ConfigManager.Mods.Clear();
+        }
     }
 
     public static class ConfigManager
     {
-        private class Mod
+        internal class Mod
         {
             public ConfigFile ConfigFile;
             public Action ConfigReceived;
             public readonly List<IConfigVariable> Variables = new List<IConfigVariable>();
         }
 
-        private static readonly Dictionary<string, Mod> Mods = new Dictionary<string, Mod>();
+        internal static readonly Dictionary<string, Mod> Mods = new Dictionary<string, Mod>();
 
         public static void RegisterMod(string modName, ConfigFile configFile, Action configReceived = null)
         {

@@ -9,5 +9,13 @@ namespace RRRNpcs
     public class Plugin : BaseUnityPlugin
     {
         public static List<string> Config_ConvertOldCustomCfgs;
+
+        /// <summary>
+        /// Starts with no legacy names to hand over.
+        /// </summary>
+        private void Awake()
+        {
+            Config_ConvertOldCustomCfgs = new List<string>();
+        }
     }
 }
