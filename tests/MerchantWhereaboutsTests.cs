@@ -256,6 +256,7 @@ namespace Tests
             Assert.Equal("distinctLocationNames: Vendor_BlackForest, Vendor_Meadows", lines[7]);
             Assert.Equal("closest Vendor_BlackForest to the  North, 900m", lines[8]);
             Assert.Equal(new[] { "no results" }, world.Console("findpos crypt"));
+            Assert.StartsWith("GoblinKing to (100.00, 0.00, 100.00)", world.Console("findpos")[0]);
         }
 
         [Fact]

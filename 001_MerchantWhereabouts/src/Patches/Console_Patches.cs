@@ -19,9 +19,9 @@ namespace MerchantWhereabouts.Patches
             Vector2 playerpos2d = new Vector2(playerpos3d.x, playerpos3d.z);
 
 
-            // Assumes one separator after "findpos"; typing just "findpos" makes Substring throw
-            // because the start index exceeds the length.
-            var findArg = __instance.m_input.text.Substring("findpos".Length + 1);
+            // Assumes one separator after "findpos"; typing just "findpos" searches for "" as
+            // "findpos " does, so every location matches.
+            var findArg = __instance.m_input.text.Substring(Math.Min("findpos".Length + 1, __instance.m_input.text.Length));
             if (findClosestMatchingLocation(findArg.ToLower(), playerpos3d, out var targetLocation))
             {
                 var locations = ZoneSystem.instance.m_locationInstances.Values;
@@ -43,9 +43,9 @@ namespace MerchantWhereabouts.Patches
                 {
                     count++;
                     Console.instance.Print(locationInstance.m_location.m_prefabName + " to " + locationInstance.m_position.ToString() + " " + TargetDirection.getFor(locationInstance).ToShortLocationTip() + "m");
-                    // Count is checked after printing, so up to six entries are listed before
-                    // "...and more...".
-                    if (count > 5)
+                    // Count is checked after printing, so up to six entries are listed, and
+                    // "...and more..." follows only when more match.
+                    if (count > 5 && count < sortedInstances.Count())
                     {
                         Console.instance.Print("...and more...");
                         break;
