@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using RRRCore;
@@ -116,8 +117,19 @@ namespace Tests
                 ""aRandomWeapon"": [ ""SwordIron@stab"" ],
                 ""aaRandomSets"": [ { ""aSetItems"": [] }, { ""aSetItems"": [ ""SwordIron"" ] } ],
                 ""dtAttackDamageOverride"": { ""fFire"": 10 }, ""fAttackDamageTotalOverride"": 100 } }");
-
-            world.Start();
+            // The interval "4.5" reads the same on a system whose decimal separator is a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator = ".";
+            try
+            {
+                world.Start();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Humanoid mage = world.Zns.GetPrefab("RRRM_Mage").GetComponent<Humanoid>();
             ItemDrop.ItemData.SharedData spell = mage.m_defaultItems[0].GetComponent<ItemDrop>().m_itemData.m_shared;

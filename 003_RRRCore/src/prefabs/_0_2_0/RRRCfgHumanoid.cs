@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using BepInEx;
 using UnityEngine;
@@ -32,8 +33,8 @@ namespace RRRCore.prefabs._0_2_0
             public float? AttackInterval;
             
             /// <summary>
-            /// An attack interval that is blank or cannot be parsed as a float stays null, with no
-            /// error.
+            /// An attack interval that is blank or cannot be parsed as a float (with a decimal point,
+            /// whatever the system's locale) stays null, with no error.
             /// </summary>
             public ParseItemWrapper(GameObject gameObject = null, string animationName = null, string projectileName = null, string attackInterval = null)
             {
@@ -42,7 +43,7 @@ namespace RRRCore.prefabs._0_2_0
                 this.ProjectileName = projectileName;
                 if (Utility.IsNullOrWhiteSpace(attackInterval)) return;
 
-                if (float.TryParse(attackInterval, out var interval))
+                if (float.TryParse(attackInterval, NumberStyles.Float, CultureInfo.InvariantCulture, out var interval))
                 {
                     this.AttackInterval = interval;
                 }
