@@ -153,7 +153,7 @@ namespace MerchantWhereabouts
         /// </summary>
         public static Tutorial.TutorialText sendRavenMessage(String messageName, String messageText)
         {
-            var textAndDuration = new Tutorial.TutorialText
+            var tutorialText = new Tutorial.TutorialText
             {
                 m_label = Msg.tutorialLabel.Value,
                 m_name = messageName,
@@ -162,24 +162,24 @@ namespace MerchantWhereabouts
             };
             // TutorialText is a class without value equality shown, so Contains compares
             // references and a freshly built instance is never found.
-            if (!Tutorial.instance.m_texts.Contains(textAndDuration))
+            if (!Tutorial.instance.m_texts.Contains(tutorialText))
             {
-                Tutorial.instance.m_texts.Add(textAndDuration);
+                Tutorial.instance.m_texts.Add(tutorialText);
             }
-            Player.m_localPlayer.ShowTutorial(textAndDuration.m_name, false);
-            return textAndDuration;
+            Player.m_localPlayer.ShowTutorial(tutorialText.m_name, false);
+            return tutorialText;
         }
         /// <summary>
         /// Builds one formatted line per enabled target, starting with a newline; it returns just
         /// "\n" when no targets are registered.
         /// </summary>
         public static string availableTips() {
-            string sb = "\n";
+            string tips = "\n";
             foreach (LocationTipTarget item in targets.Values)
             {
-                sb += String.Format(Msg.availableTips.Value, item.readableName, item.itemPriceAmount, item.priceItemReadableName);
+                tips += String.Format(Msg.availableTips.Value, item.readableName, item.itemPriceAmount, item.priceItemReadableName);
             }
-            return sb;
+            return tips;
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace MerchantWhereabouts.Patches
             foreach (ZoneSystem.LocationInstance locationInstance in ZoneSystem.instance.m_locationInstances.Values)
             {
                 var distance = Vector3.Distance(locationInstance.m_position, point);
-                if (locationInstance.m_location.m_prefabName.ToLower().Contains(name) && distance < (double)min)
+                if (locationInstance.m_location.m_prefabName.ToLower().Contains(name) && distance < min)
                 {
                     min = distance;
                     closest = locationInstance;

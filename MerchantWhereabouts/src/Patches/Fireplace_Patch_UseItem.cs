@@ -28,7 +28,7 @@ namespace MerchantWhereabouts.Patches
                 if (itemAmount >= needAmount)
                 {
                     localPlayer.m_inventory.RemoveItem(itemName, needAmount);
-                    Player.m_localPlayer.Message(MessageHud.MessageType.Center, String.Format(Msg.burnedAtBonfire.Value, item.m_shared.m_name.ToString()));
+                    Player.m_localPlayer.Message(MessageHud.MessageType.Center, String.Format(Msg.burnedAtBonfire.Value, item.m_shared.m_name));
                     Player.m_localPlayer.Message(MessageHud.MessageType.TopLeft, Msg.huginIrritatedSummoned.Value);
                     Mod.summonRaven(Msg.huginIntroIrritatedHeader.Value);
                     __result = true;

@@ -26,8 +26,8 @@ namespace MerchantWhereabouts.Patches
                     __instance.m_currentText.m_text = String.Format(Msg.ravenFed.Value, Mod.availableTips());
                     localPlayer.m_inventory.RemoveItem(itemName, 1);
                     GameObject effect = ZNetScene.instance.GetPrefab("fx_creature_tamed");
-                    if ((UnityEngine.Object)effect != (UnityEngine.Object)null)
-                        UnityEngine.Object.Instantiate((UnityEngine.Object)effect, __instance.transform.position, Quaternion.identity);
+                    if (effect != null)
+                        UnityEngine.Object.Instantiate(effect, __instance.transform.position, Quaternion.identity);
                 }
                 else
                 {

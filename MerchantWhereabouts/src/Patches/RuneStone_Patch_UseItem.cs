@@ -15,7 +15,7 @@ namespace MerchantWhereabouts.Patches
 		/// </summary>
 		public static void Postfix(RuneStone __instance, ItemDrop.ItemData item, ref bool __result)
 		{
-			if ((UnityEngine.Object)Player.m_localPlayer == null)
+			if (Player.m_localPlayer == null)
 			{
 				return;
 			}
@@ -25,24 +25,24 @@ namespace MerchantWhereabouts.Patches
 			}
 			// The config holds the bare item name; the prefix makes it comparable to the item's
 			// shared name token.
-			string itemOri = "$item_" + summonRavenItemName.Value;
-			if (!itemOri.Equals(item.m_shared.m_name))
+			string itemName = "$item_" + summonRavenItemName.Value;
+			if (!itemName.Equals(item.m_shared.m_name))
 			{
 				return;
 			}
 			Player player = Player.m_localPlayer;
 			// With the stack-only option, only the used stack is counted, though removal below
 			// goes by name across the inventory.
-			int numRavenItemTotalInInventory = useOnlyStackItems.Value ? item.m_stack : player.m_inventory.CountItems(itemOri);
+			int numRavenItemTotalInInventory = useOnlyStackItems.Value ? item.m_stack : player.m_inventory.CountItems(itemName);
 
 			if (numRavenItemTotalInInventory >= summonRavenItemAmount.Value)
 			{
-				player.m_inventory.RemoveItem(itemOri, summonRavenItemAmount.Value);
+				player.m_inventory.RemoveItem(itemName, summonRavenItemAmount.Value);
 				summonRaven(Msg.huginIntroHeader.Value);
 			}
 			else
 			{
-				player.Message(MessageHud.MessageType.TopLeft, String.Format(Msg.notEnough.Value, Mod.summonRavenItemName.Value), 0, null);
+				player.Message(MessageHud.MessageType.TopLeft, String.Format(Msg.notEnough.Value, Mod.summonRavenItemName.Value));
 			}
 			// return true if use item should perform op.
 			__result = true;
