@@ -137,7 +137,7 @@ namespace RRRCore
 
             // A comma-separated list with blank entries dropped; for example "Boar, ,Wolf" gives
             // Boar and Wolf.
-            var exportNames = RRRMonsters.Configs.Config_ExportExistingPrefabs.Value.Split(',').ToList().Select(s => s.Trim()).Where(s => !s.IsNullOrWhiteSpace()).ToList();
+            var exportNames = RRRMonsters.Configs.Config_ExportExistingPrefabs.Value.Split(',').Select(s => s.Trim()).Where(s => !s.IsNullOrWhiteSpace()).ToList();
 
             foreach (string baseName in exportNames)
             {

@@ -49,7 +49,7 @@ namespace RRRCore
             // 12.5 gives "RRR_NPC_Unarmed_D12.5".
             string newName = MakeName("RRR_NPC", "Unarmed", string.Format("D{0}", damage));
             bool isRepeat = false;
-            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ((Humanoid)ZNetScene.instance.GetPrefab("Player").GetComponent<Player>()).m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
+            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ZNetScene.instance.GetPrefab("Player").GetComponent<Player>().m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
             if (isRepeat)
             {
                 return prefab;

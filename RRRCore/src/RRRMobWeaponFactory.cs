@@ -44,7 +44,7 @@ namespace RRRCore
         {
             string newName = MakeName(ownerName + "_Unarmed", dtOverride, totalOverride);
             bool isRepeat = false;
-            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ((Humanoid)ZNetScene.instance.GetPrefab("Player").GetComponent<Player>()).m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
+            GameObject prefab = RRRLateLoadPrefabs.CloneRepeatable(ref isRepeat, ZNetScene.instance.GetPrefab("Player").GetComponent<Player>().m_unarmedWeapon.gameObject, newName, regZns:true, regOdb:true);
             if (isRepeat)
             {
                 return prefab;

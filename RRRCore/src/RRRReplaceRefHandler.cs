@@ -172,16 +172,16 @@ namespace RRRCore
         /// Checks ZNetScene before ObjectDB, so when both hold the same name the ZNetScene prefab
         /// wins. Logs an error and returns null when neither has it.
         /// </summary>
-        private static GameObject GetRef(string newName)
+        private static GameObject GetRef(string prefabName)
         {
-            GameObject prefab = ZNetScene.instance.GetPrefab(newName);
+            GameObject prefab = ZNetScene.instance.GetPrefab(prefabName);
             if (prefab == null)
             {
-                prefab = ObjectDB.instance.GetItemPrefab(newName);
+                prefab = ObjectDB.instance.GetItemPrefab(prefabName);
             }
             if (prefab == null)
             {
-                Plugin.log.LogError("Invalid ref '" + newName + "'");
+                Plugin.log.LogError("Invalid ref '" + prefabName + "'");
                 return null;
             }
 

@@ -99,7 +99,7 @@ namespace RRRCore.prefabs._0_2_0
                 foreach (var codes in cH.aaRandomSets.Select(a => a.aSetItems))
                 {
                     if (!ParseItemList(clone, codes, out var items)) return false;
-                    var itemsOverriden = ApplyAttackOverrides(clone, cH, isNpc, items.ToList());
+                    var itemsOverriden = ApplyAttackOverrides(clone, cH, isNpc, items);
                     if (Util.NonEmpty(items)) itemSets.Add(itemsOverriden.ToArray());
                 }
                 humanoid.m_randomSets = itemSets.Select((GameObject[] s) =>
@@ -132,7 +132,7 @@ namespace RRRCore.prefabs._0_2_0
 
                 var (itemName, rest) = Util.SplitOnFirst(itemCode, "@");
                 var (animationName, rest2) = Util.SplitOnFirst(rest, "@");
-                var (overrideName, overrideRate) = Util.SplitOnFirst(rest2, "@");
+                var (projectileName, attackInterval) = Util.SplitOnFirst(rest2, "@");
 
                 // Item lookup goes through late-loaded prefabs, so the named item must already be
                 // registered when this runs.
@@ -143,7 +143,7 @@ namespace RRRCore.prefabs._0_2_0
                     return false;
                 }
 
-                items.Add(new ParseItemWrapper(item, animationName, overrideName, overrideRate));
+                items.Add(new ParseItemWrapper(item, animationName, projectileName, attackInterval));
             }
 
             return true;
